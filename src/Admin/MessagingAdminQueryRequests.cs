@@ -1,5 +1,3 @@
-using Fake.Messaging.Models;
-
 namespace Fake.Messaging.Admin;
 
 /// <summary>
