@@ -63,7 +63,10 @@ public static class ServiceCollectionExtensions
     /// </summary>
     public static IConfiguration GetConfiguration(this IServiceCollection services)
     {
-        return services.LastOrDefault(d => d.ServiceType == typeof(IConfiguration))?.ImplementationInstance as IConfiguration
+        return services.Where(d => d.ServiceType == typeof(IConfiguration))
+                   .Select(d => d.ImplementationInstance)
+                   .OfType<IConfiguration>()
+                   .LastOrDefault()
                ?? throw new InvalidOperationException("No IConfiguration instance is registered in the service collection.");
     }
 
