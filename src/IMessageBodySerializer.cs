@@ -17,9 +17,7 @@ public interface IMessageBodySerializer
     /// <summary>泛型便捷序列化。</summary>
     byte[] Serialize<T>(T value)
     {
-        // The value is cast to object so the non-generic overload receives typeof(T) rather than
-        // the runtime type.
-        return this.Serialize((object)value!, typeof(T));
+        return this.Serialize(value!, typeof(T));
     }
 
     /// <summary>泛型便捷反序列化。</summary>

@@ -54,7 +54,7 @@ public sealed class MessageSubscribeFinder
             var route = this._routeResolver.Resolve(messageType, isSingle ? nameOverride : null);
             // An empty Group falls back to the resolved name, so each message name gets its own
             // group.
-            var group = string.IsNullOrEmpty(attribute?.Group) ? route.Name : attribute!.Group!;
+            var group = string.IsNullOrEmpty(attribute?.Group) ? route.Name : attribute.Group;
             list.Add(new MessageSubscribeDescriptor
             {
                 HandlerType = handlerType,
