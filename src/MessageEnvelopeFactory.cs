@@ -26,16 +26,16 @@ public static class MessageEnvelopeFactory
         var bodyBytes = serializer.Serialize(message, messageType);
         var headers = new Dictionary<string, string>(StringComparer.Ordinal)
         {
-            ["fake-message-id"] = messageId.ToString(),
-            ["fake-message-kind"] = "Rabbit",
-            ["fake-event-type"] = messageTypeName,
-            ["fake-event-id"] = message.Id.ToString(),
-            ["fake-exchange-type"] = route.TopicType,
+            [MessageHeaders.MessageId] = messageId.ToString(),
+            [MessageHeaders.Kind] = "Rabbit",
+            [MessageHeaders.EventType] = messageTypeName,
+            [MessageHeaders.EventId] = message.Id.ToString(),
+            [MessageHeaders.ExchangeType] = route.TopicType,
         };
         // The header is written only when enabled; consumers must treat absence as false.
         if (route.PublisherConfirm)
         {
-            headers["fake-publisher-confirm"] = "true";
+            headers[MessageHeaders.PublisherConfirm] = "true";
         }
 
         return new MessageEnvelope
