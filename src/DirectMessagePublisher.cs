@@ -38,7 +38,6 @@ public sealed class DirectMessagePublisher : IMessagePublisher
         // Transports are taken in registration order; the first whose CanPublish accepts the
         // destination wins, and none throws.
         var transport = this._serviceProvider.GetServices<IPhysicalMessageTransport>()
-                            .ToList()
                             .FirstOrDefault(t => t.CanPublish(envelope.Destination))
                         ?? throw new InvalidOperationException(
                             $"No IPhysicalMessageTransport for destination '{envelope.Destination}'.");
